@@ -11,39 +11,13 @@ namespace CalveTo;
 [HarmonyPatch]
 internal static partial class Class_OnOff_Scaling
 {
-    private static readonly OpCode Add;
-    private static readonly OpCode Mul;
-
     private const string MoreDmg  = "AddMoreDamageOverride";
     private const string SetValue = "set_Value";
     private const string Proc     = "CheckProc";
     private const string ReduceCd = "ReduceCooldown";
     private const string Stacks   = "AddStackValue";
 
-    private static readonly Type Barb;
-    private static readonly Type Temp;
-    private static readonly Type Jugg;
-    private static readonly Type Ward;
-    private static readonly Type Assa;
-    private static readonly Type Mark;
-    private static readonly Type Rene;
-    private static readonly Type Arch;
-    private static readonly Type Vizi;
-    private static readonly Type Batt;
-    private static readonly Type Crus;
-    private static readonly Type Inqu;
-
-    private static readonly ConstSpec[] VanillaSpecs;
-
-    private static readonly ConstSpec[] ExpandedRosterSpecs;
-
-    private static readonly ConstSpec[] Specs;
-
     internal static int Mismatches;
-
-    private static readonly Dictionary<(Type, int), string> Notes;
-
-    private static readonly Dictionary<(string, int), string> ErNotes;
 
     private static ConstSpec I(Type t, string m, int id, long v, string call = null, long? next = null,
         OpCode? op = null, bool varMul = false, int occ = -1, int exp = 1) => new()

@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection.Emit;
+using HarmonyLib;
 using LootClicker.Entities.Characters;
 using LootClicker.Entities.Skills;
 
