@@ -49,10 +49,10 @@ namespace CalveTo.Tests
             character.Ascendancy.Level = 57;
             Assert.Equal(new[] { 4, 1, 1, 1 }, Points(character).Zip(before, (a, b) => a - b));
 
-            // the highest of the held ascendancies counts
+            // the highest of the held ascendancies counts; 9 levels give the block's first four points
             character.Ascendancy.Level = 50;
-            character.Ascendancies[AscendancyClass.Tactician] = new Marksman { Level = 57 };
-            Assert.Equal(new[] { 4, 1, 1, 1 }, Points(character).Zip(before, (a, b) => a - b));
+            character.Ascendancies[AscendancyClass.Tactician] = new Marksman { Level = 59 };
+            Assert.Equal(new[] { 4, 2, 2, 1 }, Points(character).Zip(before, (a, b) => a - b));
         }
 
         private static int[] Points(Character c) =>
