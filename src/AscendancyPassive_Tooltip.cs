@@ -46,7 +46,7 @@ namespace CalveTo
                 {
                     string nextEff = DescSlots.Scaled(__instance, asc, ClassScaling.Mult(rank + 1));
                     if (nextEff != null)
-                        block = block + "\n\n" + LootClicker.Services.Locale.GetText("passive_nextRank") + "\n" + TextHelper.GetHtmlText(nextEff, "#518AD6", false, -1);
+                        block = block + "\n\n" + Locale.GetText("passive_nextRank") + "\n" + TextHelper.GetHtmlText(nextEff, "#518AD6", false, -1);
                 }
                 // Replace the plain description block with the scaled one.
                 __result = __result.Remove(i, basic.Length).Insert(i, block);

@@ -11,9 +11,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Reflection.Emit;
 using HarmonyLib;
+using LootClicker;
 using LootClicker.Entities.Characters;
+using LootClicker.Entities.Monsters;
 using LootClicker.Entities.Skills;
 
 namespace CalveTo
@@ -233,7 +236,7 @@ namespace CalveTo
     }
 
     // Level cap 50 -> MaxAscendancyLevel in Character.AddExperience.
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), nameof(global::LootClicker.Entities.Characters.Character.AddExperience))]
+    [HarmonyPatch(typeof(Character), nameof(Character.AddExperience))]
     internal static class Character_AddExperience_Cap
     {
         /// <summary>
@@ -241,12 +244,12 @@ namespace CalveTo
         /// MaxAscendancyLevel. The config value is read once, when the patch is applied, so later
         /// config changes need the patch to be reapplied.
         /// </summary>
-        static IEnumerable<HarmonyLib.CodeInstruction> Transpiler(IEnumerable<HarmonyLib.CodeInstruction> ins)
+        static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins)
             => Util.SwapConst(ins, "Character.AddExperience", 50, Plugin.MaxAscendancyLevel.Value, 1);
     }
 
     // Level cap 50 -> MaxAscendancyLevel in Character.SetupExperience, plus linear XP growth per level above 150.
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), nameof(global::LootClicker.Entities.Characters.Character.SetupExperience))]
+    [HarmonyPatch(typeof(Character), nameof(Character.SetupExperience))]
     internal static class Character_SetupExperience_Cap
     {
         /// <summary>
@@ -258,10 +261,10 @@ namespace CalveTo
         /// Rewrites SetupExperience in two passes: SwapConst handles the literal 50, then the loop
         /// points each call to the game's level-cap query at Util.AscendancyLevelCap.
         /// </summary>
-        static IEnumerable<HarmonyLib.CodeInstruction> Transpiler(IEnumerable<HarmonyLib.CodeInstruction> ins)
+        static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins)
         {
-            var vanillaCap = HarmonyLib.AccessTools.Method(typeof(global::LootClicker.Tasks), nameof(global::LootClicker.Tasks.GetAscendancyLevelCap));
-            var ourCap = HarmonyLib.AccessTools.Method(typeof(Util), nameof(Util.AscendancyLevelCap));
+            var vanillaCap = AccessTools.Method(typeof(Tasks), nameof(Tasks.GetAscendancyLevelCap));
+            var ourCap = AccessTools.Method(typeof(Util), nameof(Util.AscendancyLevelCap));
             // The method is an iterator, so the log line below runs only after Harmony has
             // enumerated every instruction.
             int redirected = 0;
@@ -279,7 +282,7 @@ namespace CalveTo
         /// Overrides MaxExperience after the game has computed it, but only for characters whose
         /// CharacterLevel is at least 100 and whose Level is above 150.
         /// </summary>
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance)
+        static void Postfix(Character __instance)
         {
             // A MaxExperience already equal to int.MaxValue is left untouched.
             if (__instance.CharacterLevel < 100 || __instance.MaxExperience == int.MaxValue) return;
@@ -298,7 +301,7 @@ namespace CalveTo
     }
 
     // Kill XP: the level read for the penalty and both experience grants are routed through Util.
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Monsters.Monster), nameof(global::LootClicker.Entities.Monsters.Monster.GrantExperience))]
+    [HarmonyPatch(typeof(Monster), nameof(Monster.GrantExperience))]
     internal static class Monster_GrantExperience_Penalty
     {
         /// <summary>
@@ -306,11 +309,11 @@ namespace CalveTo
         /// named get_Level (from any declaring type), and Character.AddExperience and
         /// Character.AddSkillExperience.
         /// </summary>
-        static IEnumerable<HarmonyLib.CodeInstruction> Transpiler(IEnumerable<HarmonyLib.CodeInstruction> instructions)
+        static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> instructions)
         {
-            var penaltyLevel = HarmonyLib.AccessTools.Method(typeof(Util), nameof(Util.XpPenaltyLevel));
-            var addXp = HarmonyLib.AccessTools.Method(typeof(Util), nameof(Util.AddKillExperience));
-            var addSkillXp = HarmonyLib.AccessTools.Method(typeof(Util), nameof(Util.AddKillSkillExperience));
+            var penaltyLevel = AccessTools.Method(typeof(Util), nameof(Util.XpPenaltyLevel));
+            var addXp = AccessTools.Method(typeof(Util), nameof(Util.AddKillExperience));
+            var addSkillXp = AccessTools.Method(typeof(Util), nameof(Util.AddKillSkillExperience));
             int level = 0, xp = 0, skillXp = 0;
             foreach (var c in instructions)
             {
@@ -318,14 +321,14 @@ namespace CalveTo
                 {
                     // A call whose operand is a constructor or not a MethodInfo fails this cast
                     // and is passed through unchanged.
-                    var m = c.operand as System.Reflection.MethodInfo;
+                    var m = c.operand as MethodInfo;
                     if (m != null)
                     {
                         var repl = m.Name == "get_Level" ? penaltyLevel
-                            : m.Name == nameof(global::LootClicker.Entities.Characters.Character.AddExperience)
-                                && m.DeclaringType == typeof(global::LootClicker.Entities.Characters.Character) ? addXp
-                            : m.Name == nameof(global::LootClicker.Entities.Characters.Character.AddSkillExperience)
-                                && m.DeclaringType == typeof(global::LootClicker.Entities.Characters.Character) ? addSkillXp : null;
+                            : m.Name == nameof(Character.AddExperience)
+                                && m.DeclaringType == typeof(Character) ? addXp
+                            : m.Name == nameof(Character.AddSkillExperience)
+                                && m.DeclaringType == typeof(Character) ? addSkillXp : null;
                         if (repl != null)
                         {
                             if (repl == penaltyLevel) level++;
@@ -336,7 +339,7 @@ namespace CalveTo
                             // arguments, to keep the IL stack balanced. Labels and blocks are
                             // copied so jumps and exception regions that pointed at the old call
                             // still land here.
-                            yield return new HarmonyLib.CodeInstruction(OpCodes.Call, repl) { labels = c.labels, blocks = c.blocks };
+                            yield return new CodeInstruction(OpCodes.Call, repl) { labels = c.labels, blocks = c.blocks };
                             continue;
                         }
                     }
@@ -356,20 +359,20 @@ namespace CalveTo
     /// Every caller of the level-cap query gets Util.AscendancyLevelCap, whatever the original
     /// returned. SetupExperience also reaches Util directly through its transpiler.
     /// </summary>
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Tasks), nameof(global::LootClicker.Tasks.GetAscendancyLevelCap))]
+    [HarmonyPatch(typeof(Tasks), nameof(Tasks.GetAscendancyLevelCap))]
     internal static class Tasks_GetAscendancyLevelCap
     {
         static void Postfix(ref int __result) => __result = Util.AscendancyLevelCap();
     }
 
     // Character passives to the configured maximum.
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), nameof(global::LootClicker.Entities.Characters.Character.SetupPassives))]
+    [HarmonyPatch(typeof(Character), nameof(Character.SetupPassives))]
     internal static class Character_SetupPassives_Ranks
     {
         // Runs last, after the Expanded Roster's own postfix on the same method.
-        [HarmonyLib.HarmonyPriority(HarmonyLib.Priority.Last)]
-        [HarmonyLib.HarmonyAfter("com.corga.expandedroster")]
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance)
+        [HarmonyPriority(Priority.Last)]
+        [HarmonyAfter("com.corga.expandedroster")]
+        static void Postfix(Character __instance)
         {
             // Passives that an earlier booster already recorded in Ranks' shared set are skipped
             // here.
@@ -378,17 +381,17 @@ namespace CalveTo
     }
 
     // Generic and class passives of every ascendancy, after each constructor.
-    [HarmonyLib.HarmonyPatch]
+    [HarmonyPatch]
     internal static class Ascendancy_Ctor_Ranks
     {
         /// <summary>
         /// Returns every declared constructor, so each constructor overload of Ascendancy gets the
         /// postfix below.
         /// </summary>
-        static IEnumerable<System.Reflection.MethodBase> TargetMethods()
-            => HarmonyLib.AccessTools.GetDeclaredConstructors(typeof(global::LootClicker.Entities.Characters.Ascendancy));
+        static IEnumerable<MethodBase> TargetMethods()
+            => AccessTools.GetDeclaredConstructors(typeof(Ascendancy));
 
-        static void Postfix(global::LootClicker.Entities.Characters.Ascendancy __instance)
+        static void Postfix(Ascendancy __instance)
         {
             // Generic passives go first. A passive object that also appears among the class
             // passives is then already recorded and keeps this blanket ceiling.
@@ -399,21 +402,21 @@ namespace CalveTo
 
     // Per-skill passive ceilings. Targets are discovered at patch time from every concrete Skill
     // subclass in every loaded assembly, so other mods' skills keyed in the tables above are found too.
-    [HarmonyLib.HarmonyPatch]
+    [HarmonyPatch]
     internal static class Skill_GeneratePassives_Ranks
     {
         /// <summary>
         /// Collects GeneratePassives from every concrete Skill subclass that Compat finds. Types
         /// where the lookup returns null are dropped and not patched.
         /// </summary>
-        static IEnumerable<System.Reflection.MethodBase> TargetMethods()
+        static IEnumerable<MethodBase> TargetMethods()
         {
-            var all = Compat.ConcreteSubclasses<global::LootClicker.Entities.Skills.Skill>()
-                .Select(t => Compat.DeclaredMethodQuiet(t, nameof(global::LootClicker.Entities.Skills.Skill.GeneratePassives)))
+            var all = Compat.ConcreteSubclasses<Skill>()
+                .Select(t => Compat.DeclaredMethodQuiet(t, nameof(Skill.GeneratePassives)))
                 .Where(m => m != null).ToList();
             // Used only for the log line. Methods whose declaring type lives outside the game's
             // own Skill assembly are counted per assembly name.
-            var others = all.Where(m => m.DeclaringType.Assembly != typeof(global::LootClicker.Entities.Skills.Skill).Assembly)
+            var others = all.Where(m => m.DeclaringType.Assembly != typeof(Skill).Assembly)
                 .GroupBy(m => m.DeclaringType.Assembly.GetName().Name)
                 .Select(g => $"{g.Key} {g.Count()}");
             // others is a lazy query, so Any and string.Join each enumerate it again over the
@@ -422,17 +425,17 @@ namespace CalveTo
             return all;
         }
 
-        static void Postfix(global::LootClicker.Entities.Skills.Skill __instance)
+        static void Postfix(Skill __instance)
         {
             // The is test also matches subclasses of FactionCooldown, so their passives are never
             // raised by this patch.
-            if (__instance is global::LootClicker.Entities.Skills.FactionCooldown) return;
+            if (__instance is FactionCooldown) return;
             Ranks.BoostSkill(__instance);
         }
     }
 
     // ---- passive points for the levels past the vanilla cap, spread over each block of 5 levels ----
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), "CharacterPassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Character), "CharacterPassivePoints", MethodType.Getter)]
     internal static class Points_Class
     {
         /// <summary>
@@ -441,7 +444,7 @@ namespace CalveTo
         /// defensive. With 7 extra levels: class 2 + 2 = 4, default 1, offensive 1, defensive 1,
         /// for 7 in total.
         /// </summary>
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance, ref int __result)
+        static void Postfix(Character __instance, ref int __result)
         {
             int over = Util.ExtraLevels(__instance);
             int fives = over / 5, mod = over % 5;
@@ -450,39 +453,39 @@ namespace CalveTo
             __result += 2 * fives + (mod >= 2 ? 2 : mod >= 1 ? 1 : 0);
         }
     }
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), "DefaultPassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Character), "DefaultPassivePoints", MethodType.Getter)]
     internal static class Points_DefaultAttack
     {
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance, ref int __result)
+        static void Postfix(Character __instance, ref int __result)
         {
             int over = Util.ExtraLevels(__instance);
             // The default-attack point for a partial block arrives once the remainder reaches 3.
             __result += over / 5 + (over % 5 >= 3 ? 1 : 0);
         }
     }
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), "OffensivePassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Character), "OffensivePassivePoints", MethodType.Getter)]
     internal static class Points_Offensive
     {
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance, ref int __result)
+        static void Postfix(Character __instance, ref int __result)
         {
             int over = Util.ExtraLevels(__instance);
             // The offensive point for a partial block arrives once the remainder reaches 4.
             __result += over / 5 + (over % 5 >= 4 ? 1 : 0);
         }
     }
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Character), "DefensivePassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Character), "DefensivePassivePoints", MethodType.Getter)]
     internal static class Points_Defensive
     {
         /// <summary>
         /// Defensive points come only from completed blocks of 5, since the fifth level finishes a
         /// block.
         /// </summary>
-        static void Postfix(global::LootClicker.Entities.Characters.Character __instance, ref int __result)
+        static void Postfix(Character __instance, ref int __result)
             => __result += Util.ExtraLevels(__instance) / 5;
     }
 
     // Ascendancy points, one per AscLevelsPerClassPoint levels past 50.
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Ascendancy), "MaxPassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Ascendancy), "MaxPassivePoints", MethodType.Getter)]
     internal static class Points_AscendancyClass
     {
         /// <summary>
@@ -490,20 +493,20 @@ namespace CalveTo
         /// Level 70 with a setting of 4, it adds 20 / 4 = 5. Math.Max guards against a zero or
         /// negative setting.
         /// </summary>
-        static void Postfix(global::LootClicker.Entities.Characters.Ascendancy __instance, ref int __result)
+        static void Postfix(Ascendancy __instance, ref int __result)
         {
             int over = __instance.Level - 50;
             if (over > 0)
                 __result += over / Math.Max(1, Plugin.AscLevelsPerClassPoint.Value);
         }
     }
-    [HarmonyLib.HarmonyPatch(typeof(global::LootClicker.Entities.Characters.Ascendancy), "MaxGenericPassivePoints", HarmonyLib.MethodType.Getter)]
+    [HarmonyPatch(typeof(Ascendancy), "MaxGenericPassivePoints", MethodType.Getter)]
     internal static class Points_AscendancyGeneric
     {
         /// <summary>
         /// Discards the game's value and recomputes the generic point total from Level alone.
         /// </summary>
-        static void Postfix(global::LootClicker.Entities.Characters.Ascendancy __instance, ref int __result)
+        static void Postfix(Ascendancy __instance, ref int __result)
         {
             int level = __instance.Level;
             // Withholds one point per 5 levels plus one, never more than 10. Level 12 gives 12 - 3
@@ -532,24 +535,24 @@ namespace CalveTo
         /// ClassRankStep of 0.25, rank 3 gives 1 + 0.25 × 2 = 1.5. Math.Round rounds halves to even
         /// by default, so 2.5 becomes 2.
         /// </summary>
-        public static int ScaleByRank(int baseValue, int rank) => (int)System.Math.Round(baseValue * Mult(rank));
+        public static int ScaleByRank(int baseValue, int rank) => (int)Math.Round(baseValue * Mult(rank));
         /// <summary>
         /// Rank is raised to at least 1, so a class passive that is not held leaves the value
         /// unchanged (Mult(1) = 1) instead of zeroing it.
         /// </summary>
-        public static int ScaleInt(int value, Ascendancy asc, int id) => (int)System.Math.Round(value * Mult(System.Math.Max(1, Rank(asc, id))));
-        public static double ScaleDouble(double value, Ascendancy asc, int id) => value * Mult(System.Math.Max(1, Rank(asc, id)));
-        public static float ScaleFloat(float value, Ascendancy asc, int id) => (float)(value * Mult(System.Math.Max(1, Rank(asc, id))));
+        public static int ScaleInt(int value, Ascendancy asc, int id) => (int)Math.Round(value * Mult(Math.Max(1, Rank(asc, id))));
+        public static double ScaleDouble(double value, Ascendancy asc, int id) => value * Mult(Math.Max(1, Rank(asc, id)));
+        public static float ScaleFloat(float value, Ascendancy asc, int id) => (float)(value * Mult(Math.Max(1, Rank(asc, id))));
         /// <summary>
         /// Scales only the part above baseValue. With value 30, base 10 and multiplier 1.5, the
         /// result is 10 + round(20 × 1.5) = 40. A value below base scales the shortfall the same
         /// way.
         /// </summary>
-        public static int ScaleIntOver(int value, Ascendancy asc, int id, int baseValue) => baseValue + (int)System.Math.Round((value - baseValue) * Mult(System.Math.Max(1, Rank(asc, id))));
+        public static int ScaleIntOver(int value, Ascendancy asc, int id, int baseValue) => baseValue + (int)Math.Round((value - baseValue) * Mult(Math.Max(1, Rank(asc, id))));
         /// <summary>
         /// The float version of the same rule: the difference from baseValue is scaled and then
         /// added back to baseValue.
         /// </summary>
-        public static float ScaleFloatOver(float value, Ascendancy asc, int id, float baseValue) => baseValue + (float)((value - baseValue) * Mult(System.Math.Max(1, Rank(asc, id))));
+        public static float ScaleFloatOver(float value, Ascendancy asc, int id, float baseValue) => baseValue + (float)((value - baseValue) * Mult(Math.Max(1, Rank(asc, id))));
     }
 }
