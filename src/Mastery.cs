@@ -16,12 +16,12 @@ namespace CalveTo
     static class Mastery_SetupExperience
     {
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins) =>
-            Util.SwapConst(ins, "MasterySkill.SetupExperience", 30, Plugin.MaxMasteryLevel.Value, 1);
+            Util.SwapConst(ins, "MasterySkill.SetupExperience", Util.VanillaMasteryCap, Plugin.MaxMasteryLevel.Value, 1);
 
         static void Postfix(MasterySkill __instance)
         {
             int level = __instance.BaseMasteryLevel;
-            if (level < 30) return;
+            if (level < Util.VanillaMasteryCap) return;
             int max = Plugin.MaxMasteryLevel.Value;
             int gainsUsed = Math.Min(level, max - 1);
             // Example: MaxExperience 1000, growth 0.1, max 50 and level 35 give gainsUsed 35 and
@@ -40,27 +40,27 @@ namespace CalveTo
     static class Mastery_AddMasteryExperience
     {
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins) =>
-            Util.SwapConst(ins, "MasterySkill.AddMasteryExperience", 30, Plugin.MaxMasteryLevel.Value, 2);
+            Util.SwapConst(ins, "MasterySkill.AddMasteryExperience", Util.VanillaMasteryCap, Plugin.MaxMasteryLevel.Value, 2);
     }
 
     [HarmonyPatch(typeof(MasteryPassivePanelController), "UpdateSkillInfoPanel")]
     static class Mastery_InfoPanel
     {
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins) =>
-            Util.SwapConst(ins, "MasteryPassivePanelController.UpdateSkillInfoPanel", 30, Plugin.MaxMasteryLevel.Value, 1);
+            Util.SwapConst(ins, "MasteryPassivePanelController.UpdateSkillInfoPanel", Util.VanillaMasteryCap, Plugin.MaxMasteryLevel.Value, 1);
     }
 
     [HarmonyPatch(typeof(SaveFile), nameof(SaveFile.LoadMasterySkill))]
     static class Mastery_LoadMasterySkill
     {
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins) =>
-            Util.SwapConst(ins, "SaveFile.LoadMasterySkill", 30, Plugin.MaxMasteryLevel.Value, 1);
+            Util.SwapConst(ins, "SaveFile.LoadMasterySkill", Util.VanillaMasteryCap, Plugin.MaxMasteryLevel.Value, 1);
     }
 
     [HarmonyPatch(typeof(SaveFile), "LoadFactionCooldown")]
     static class Mastery_LoadFactionCooldown
     {
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins) =>
-            Util.SwapConst(ins, "SaveFile.LoadFactionCooldown", 30, Plugin.MaxMasteryLevel.Value, 1);
+            Util.SwapConst(ins, "SaveFile.LoadFactionCooldown", Util.VanillaMasteryCap, Plugin.MaxMasteryLevel.Value, 1);
     }
 }

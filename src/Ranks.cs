@@ -245,7 +245,7 @@ namespace CalveTo
         /// config changes need the patch to be reapplied.
         /// </summary>
         static IEnumerable<CodeInstruction> Transpiler(IEnumerable<CodeInstruction> ins)
-            => Util.SwapConst(ins, "Character.AddExperience", 50, Plugin.MaxAscendancyLevel.Value, 1);
+            => Util.SwapConst(ins, "Character.AddExperience", Util.VanillaAscCap, Plugin.MaxAscendancyLevel.Value, 1);
     }
 
     // Level cap 50 -> MaxAscendancyLevel in Character.SetupExperience, plus linear XP growth per level above 150.
@@ -268,7 +268,7 @@ namespace CalveTo
             // The method is an iterator, so the log line below runs only after Harmony has
             // enumerated every instruction.
             int redirected = 0;
-            foreach (var c in Util.SwapConst(ins, "Character.SetupExperience", 50, Plugin.MaxAscendancyLevel.Value, 1))
+            foreach (var c in Util.SwapConst(ins, "Character.SetupExperience", Util.VanillaAscCap, Plugin.MaxAscendancyLevel.Value, 1))
             {
                 // Only the operand changes, so the opcode, labels and blocks of the original call
                 // stay in place.
@@ -289,11 +289,11 @@ namespace CalveTo
             int level = __instance.Level;
             // Level and CharacterLevel are separate properties: the guard above reads
             // CharacterLevel, while the curve uses Level.
-            if (level <= 150) return;
+            if (level <= Util.VanillaLevelCap) return;
             // The requirement grows linearly from XpAt150, and a negative growth setting counts as
             // 0 so the result never drops below XpAt150. With growth 0.02 at Level 200: 38,000,000
             // × (1 + 0.02 × 50) = 76,000,000.
-            double xp = XpAt150 * (1.0 + Math.Max(0f, Plugin.XpGrowthPerLevel.Value) * (level - 150));
+            double xp = XpAt150 * (1.0 + Math.Max(0f, Plugin.XpGrowthPerLevel.Value) * (level - Util.VanillaLevelCap));
             // Clamps to int.MaxValue - 1 so the result never equals int.MaxValue, the value the
             // guard above skips on. Math.Max keeps it at least 1.
             __instance.MaxExperience = xp >= int.MaxValue - 1 ? int.MaxValue - 1 : Math.Max(1, (int)xp);
@@ -495,7 +495,7 @@ namespace CalveTo
         /// </summary>
         static void Postfix(Ascendancy __instance, ref int __result)
         {
-            int over = __instance.Level - 50;
+            int over = __instance.Level - Util.VanillaAscCap;
             if (over > 0)
                 __result += over / Math.Max(1, Plugin.AscLevelsPerClassPoint.Value);
         }
