@@ -20,7 +20,7 @@ namespace CalveTo
         /// <summary>
         /// Rounds the multiplier to a whole percent, so a multiplier of 0.5 gives 50%.
         /// </summary>
-        private static string Pct(int rank) => (Math.Round(ClassScaling.Mult(rank) * 100) + "%");
+        private static string Pct(int rank) => Math.Round(ClassScaling.Mult(rank) * 100) + "%";
 
         private static void Postfix(AscendancyPassive __instance, ref string __result)
         {

@@ -57,7 +57,7 @@ internal static partial class Class_OnOff_Scaling
     private static IEnumerable<MethodBase> TargetMethods() => Specs
         .Select(s => (s.Class, s.Method))
         .Distinct()
-        .Select(x => (MethodBase)AccessTools.Method(x.Item1, x.Item2))
+        .Select(x => AccessTools.Method(x.Class, x.Method))
         .Where(m => m != null);
 
     // inserts a rank-scaling call right after each matched constant
@@ -65,7 +65,7 @@ internal static partial class Class_OnOff_Scaling
         IEnumerable<CodeInstruction> instructions, MethodBase original)
     {
         var code = instructions.ToList();
-        var edits = new List<(int, ConstSpec)>();
+        var edits = new List<(int Pos, ConstSpec Spec)>();
         foreach (var spec in Specs.Where(s => s.Class == original.DeclaringType && s.Method == original.Name))
         {
             var occurrence = 0;
@@ -89,7 +89,7 @@ internal static partial class Class_OnOff_Scaling
             }
         }
 
-        foreach (var (pos, spec) in edits.OrderByDescending(x => x.Item1))
+        foreach (var (pos, spec) in edits.OrderByDescending(x => x.Pos))
             code.InsertRange(pos + 1, ScaleCall(spec));
         return code;
     }

@@ -212,7 +212,7 @@ namespace CalveTo
                 !ErScaling.TryGetValue(asc.GetType().FullName, out ids)) return null;
             // Passives absent from the table, such as Barbarian 8 or 12, give null and keep their
             // unscaled text.
-            if (!ids.TryGetValue((int)passive.ID, out var idx)) return null;
+            if (!ids.TryGetValue(passive.ID, out var idx)) return null;
             // Every listed index must point at a recorded slot; a description that recorded fewer
             // values than the table expects is left unscaled.
             if (!Recorded.TryGetValue(passive, out var slots) || idx.Any(i => i >= slots.Count)) return null;
